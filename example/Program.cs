@@ -19,7 +19,7 @@ using Object = UnityEngine.Object;
 public static class Host
 {
     public static AudioMixer mixer;
-    static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+    public static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
     static readonly Dictionary<string, (GameObject go, Action click)> buttons = new Dictionary<string, (GameObject, Action)>();
 
     static void Main(string[] args)
@@ -56,7 +56,7 @@ public static class Host
         assets[cue.name] = cue;
     }
 
-    static AudioClip Clip(string name) => (AudioClip)assets[name];
+    public static AudioClip Clip(string name) => (AudioClip)assets[name];
 
     static void BuildMenu()
     {

@@ -281,6 +281,8 @@ public class AudioManager : MonoBehaviour
 		// further pool item setup
 		poolItem.Playing = true;
 		poolItem.Unimportance = unimportance;
+		// forget the replaced sound's id, so its stopper leaves the new sound playing
+		_activePool.Remove(poolItem.ID);
 		poolItem.ID = _idGiver;
 
 		// playback
@@ -329,7 +331,7 @@ public class AudioManager : MonoBehaviour
 
 		// get most important -> high priority, close distance sound
 		int leastImportantIndex = -1;
-		float leastImportantValue = float.MaxValue;
+		float leastImportantValue = float.MinValue;
 
 		for (int i = 0; i < _pool.Count; i++)
 		{
@@ -383,7 +385,7 @@ public class AudioManager : MonoBehaviour
 
 		// get most important -> high priority, close distance sound
 		int leastImportantIndex = -1;
-		float leastImportantValue = float.MaxValue;
+		float leastImportantValue = float.MinValue;
 
 		for (int i = 0; i < _pool.Count; i++)
 		{
