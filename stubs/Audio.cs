@@ -61,10 +61,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
+    public class AudioMixerGroup : Object { }
 
     /// <summary>Each group's level is exposed under the group's own name, 0 dB at first.</summary>
     public class AudioMixer : Object
@@ -77,7 +74,7 @@ namespace UnityEngine.Audio
             this.name = name;
             foreach (var g in groupNames)
             {
-                groups.Add(new AudioMixerGroup { name = g, audioMixer = this });
+                groups.Add(new AudioMixerGroup { name = g });
                 levels[g] = 0f;
             }
         }

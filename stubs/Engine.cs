@@ -163,7 +163,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime => Engine.Step;
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (the host, not rebuilt here): vectors, colours, rects and the
 // Transform, with System.Numerics doing the rotation maths.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Q = System.Numerics.Quaternion;
 using N = System.Numerics.Vector3;
@@ -67,7 +66,7 @@ namespace UnityEngine
     }
 
     /// <summary>Position and rotation relative to the parent; children follow their parent.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
@@ -121,7 +120,5 @@ namespace UnityEngine
         internal void Face(Vector3 direction) => rotation = Q.CreateFromAxisAngle(N.UnitY, (float)Math.Atan2(direction.x, direction.z));
 
         static Q Turn(N axis, float degrees) => Q.CreateFromAxisAngle(N.Normalize(axis), degrees * (float)Math.PI / 180);
-
-        public IEnumerator GetEnumerator() => children.GetEnumerator();
     }
 }

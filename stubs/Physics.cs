@@ -91,7 +91,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -105,7 +104,7 @@ namespace UnityEngine
             foreach (var c in Collider.Active())
             {
                 float t = c.Enter(start, direction, length);
-                if (t >= 0 && t < best) { best = t; hitInfo = new RaycastHit { collider = c, distance = t }; }
+                if (t >= 0 && t < best) { best = t; hitInfo = new RaycastHit { collider = c }; }
             }
             return hitInfo.collider != null;
         }
