@@ -92,11 +92,13 @@ namespace UnityEngine
             }
             foreach (var r in routines.ToArray()) if (!r.done && r.frame != frame && Time.now >= r.wakeAt) Advance(r);
             routines.RemoveAll(r => r.done);
-            foreach (var c in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToArray()) c.Step();
+            foreach (var c in ActiveComponents().ToArray()) c.Step();
             Time.now += Time.deltaTime;
         }
 
-        static MonoBehaviour[] Scripts() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray();
+        // The components of every object that is active in the hierarchy.
+        internal static IEnumerable<Component> ActiveComponents() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components);
+        static MonoBehaviour[] Scripts() => ActiveComponents().OfType<MonoBehaviour>().ToArray();
         static bool Runs(Behaviour b) => b && b.enabled && b.gameObject.activeInHierarchy;
 
         internal static void StartRoutine(MonoBehaviour owner, IEnumerator enumerator)

@@ -21,7 +21,7 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
 
         public static Object FindObjectOfType(Type type) =>
-            Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+            Engine.ActiveComponents().FirstOrDefault(type.IsInstanceOfType);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
     }
 

@@ -15,7 +15,7 @@ namespace UnityEngine
         /// <summary>How far along the ray the collider is entered, or -1 for a miss or a start inside it.</summary>
         internal abstract float Enter(Vector3 from, Vector3 direction, float length);
 
-        internal static IEnumerable<Collider> Active() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().ToArray();
+        internal static IEnumerable<Collider> Active() => Engine.ActiveComponents().OfType<Collider>().ToArray();
     }
 
     /// <summary>A sphere round the object's position.</summary>

@@ -92,7 +92,7 @@ public class AudioTests : Run
     public void RepeaterPlaysItsCueEveryInterval()
     {
         var said = Do("click Play", "wait 3.1");
-        Assert.Equal(5, said.Split("on Pool Item at (-3.00, 0.50, 4.00)").Length - 1);
+        Assert.Equal(5, Count(said, "on Pool Item at (-3.00, 0.50, 4.00)"));
         Assert.All(Playing, s => Assert.Equal(GameObject.Find("InGameAudioPool").transform, s.transform.parent));
     }
 

@@ -18,8 +18,6 @@ public class LevelTests : Run
         enemy = Get<EnemyController>("Guard");
     }
 
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
     [Fact]
     public void PlayerWalksAlongItsFacingTurnsAndStopsAtTheWall()
     {

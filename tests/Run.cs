@@ -26,6 +26,8 @@ public abstract class Run : IDisposable
         return output.ToString().Substring(start);
     }
 
+    protected static int Count(string text, string part) => text.Split(part).Length - 1;
+
     protected static float Level(string group)
     {
         Host.mixer.GetFloat(group, out float level);
