@@ -297,12 +297,13 @@ public class GameManager : MonoBehaviour
                 }
 
                 UnityEngine.AI.NavMeshAgent agent = go.GetComponent<UnityEngine.AI.NavMeshAgent>();
-                // Only the velocity is stored. It is restored on resume after the agent is enabled
-                // again.
+                // The velocity and destination are stored, because disabling the agent clears its
+                // path. They are restored on resume after the agent is enabled again.
                 if (agent != null && agent.enabled)
                 {
                     m_pausedAgents.Add(agent);
                     m_pausedAgentVelocities.Add(agent.velocity);
+                    m_pausedAgentDestinations.Add(agent.destination);
                     agent.enabled = false;
                 }
 
@@ -402,9 +403,10 @@ public class GameManager : MonoBehaviour
             agent = m_pausedAgents[i];
             if (agent != null)
             {
-                // The agent is enabled before its velocity is set, because a disabled agent cannot
-                // take one.
+                // The agent is enabled before its destination and velocity are set, because a
+                // disabled agent cannot take them.
                 agent.enabled = true;
+                agent.destination = m_pausedAgentDestinations[i];
                 agent.velocity = m_pausedAgentVelocities[i];
             }
         }

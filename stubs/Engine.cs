@@ -133,7 +133,7 @@ namespace UnityEngine
 
         internal static void Send(Component c, string method, params object[] args)
         {
-            if (c is MonoBehaviour) Call(c, method, args);
+            if (c is Behaviour) Call(c, method, args);
         }
 
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();

@@ -172,9 +172,12 @@ namespace UnityEngine.AI
 
         public Vector3 destination
         {
-            get => target;
+            get => moving ? target : transform.position;
             set { target = value; moving = true; }
         }
+
+        // Disabling the agent drops its path; enabling it again does not bring it back.
+        void OnDisable() => moving = false;
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {

@@ -34,6 +34,7 @@ public class AudioTests : Run
         Assert.Equal(0ul, Audio.PlayOneShotSound("SFX", far, new Vector3(0, 0, 200), 1, 1, 1));
         Assert.NotEqual(0ul, Audio.PlayOneShotSound("SFX", Host.Clip("die"), new Vector3(0, 1, -10), 1, 1, 1));
         Assert.Equal(new Vector3(0, 1, -10), Playing.Single(s => s.clip.name == "die").transform.position);
+        Assert.NotEqual(0ul, Audio.PlayAudioCue((AudioCue)Host.assets["EMajorNotes"], new Vector3(0, 1, -10)));
         Assert.DoesNotContain(Playing, s => s.transform.position.z == 131);
         Do("wait 0.5");
         Assert.Equal("die", Playing.Single().clip.name);

@@ -84,6 +84,9 @@ public class GameTests : Run
         var silent = go.AddComponent<AudioSource>();
         var animator = go.AddComponent<Animator>();
         var listener = go.AddComponent<AudioListener>();
+        var walker = new GameObject("Walker").AddComponent<NavMeshAgent>();
+        walker.transform.parent = go.transform.parent;
+        walker.destination = new Vector3(0, 0, -5);
 
         Do("key Escape", "wait 0.1");
         Assert.True(body.isKinematic && body2D.isKinematic);
@@ -102,6 +105,9 @@ public class GameTests : Run
         Assert.True(playing.isPlaying);
         Assert.False(stopped.isPlaying || stopped.isPaused || silent.isPlaying);
         Assert.True(animator.enabled && listener.enabled);
+        Assert.Equal(new Vector3(0, 0, -5), walker.destination);
+        Do("wait 2");
+        Assert.Equal(new Vector3(0, 0, -5), walker.transform.position);
     }
 
     [Fact]
