@@ -74,13 +74,14 @@ namespace UnityEngine
 
         public void Move(Vector3 motion)
         {
-            var solids = Active().Where(c => c != this && !c.isTrigger).ToArray();
+            var colliders = Active();
+            var solids = colliders.Where(c => c != this && !c.isTrigger).ToArray();
             var p = transform.position;
             foreach (var step in new[] { new Vector3(motion.x, 0, 0), new Vector3(0, motion.y, 0), new Vector3(0, 0, motion.z) })
                 if (!solids.Any(c => c.Overlaps(p + step, radius))) p += step;
             transform.position = p;
 
-            var triggers = Active().Where(c => c.isTrigger && c.Overlaps(p, radius)).ToArray();
+            var triggers = colliders.Where(c => c.isTrigger && c.Overlaps(p, radius)).ToArray();
             inside.IntersectWith(triggers);
             foreach (var t in triggers)
                 if (inside.Add(t))

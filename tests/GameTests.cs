@@ -7,12 +7,6 @@ public class GameTests : Run
     static GameManager Game => GameManager.Get;
     static Vector3 Facing(string name) => GameObject.Find(name).transform.forward;
 
-    void Play()
-    {
-        Host.Open("Menu");
-        Do("wait 0.1", "click Play", "wait 0.1");
-    }
-
     [Fact]
     public void PlayLoadsGameNextFrameAndPlaysSoundsUnderItsPool()
     {

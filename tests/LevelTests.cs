@@ -11,8 +11,7 @@ public class LevelTests : Run
 
     public LevelTests()
     {
-        Host.Open("Menu");
-        Do("wait 0.1", "click Play", "wait 0.1");
+        Play();
         player = Get<Transform>("Player");
         guard = Get<Transform>("Guard");
         enemy = Get<EnemyController>("Guard");

@@ -26,6 +26,13 @@ public abstract class Run : IDisposable
         return output.ToString().Substring(start);
     }
 
+    // Starts a run and plays into scene Game.
+    protected void Play()
+    {
+        Host.Open("Menu");
+        Do("wait 0.1", "click Play", "wait 0.1");
+    }
+
     protected static int Count(string text, string part) => text.Split(part).Length - 1;
 
     protected static float Level(string group)
