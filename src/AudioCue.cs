@@ -46,8 +46,7 @@ public class AudioCue : ScriptableObject
                 return null;
             else
             {
-                AudioClip a = _audioClips[Random.Range(0, _audioClips.Count)];
-                return a;
+                return _audioClips[Random.Range(0, _audioClips.Count)];
             }
         }
     }
