@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds no fields or members here; nothing in the shown scripts refers to it.
+/// Holds no fields or members; no script refers to it.
 /// </summary>
 public class EnemyData
 {

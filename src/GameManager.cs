@@ -77,8 +77,8 @@ public class GameManager : MonoBehaviour
 	{
         LoadPlayerPrefs();
         menuRootOptions.SetActive(true);
-        // Invoke calls by name on a delay, so the renamed methods must be renamed in these strings
-        // too. Sliders are set at 0.02 s and mixer levels at 0.03 s, so the saved levels are
+        // Invoke calls by name on a delay, so renaming either method means renaming it in these
+        // strings too. Sliders are set at 0.02 s and mixer levels at 0.03 s, so the saved levels are
         // applied last.
         Invoke("InitialiseSettingsSliderValues", 0.02f);
         Invoke("InitialiseAudioMixerLevels", 0.03f);
